@@ -130,8 +130,9 @@ namespace Zalmerio.CommandLine
         /// <returns>True if the command line is corrently splitted</returns>
         public bool Parse(string[] args)
         {
-            // Errors from an earlier call are dropped before parsing.
+            // Errors and parsed input from an earlier call are dropped before parsing.
             this.errors.Clear();
+            this.inputArgs.Clear();
             this.ReadInput(args);
             // Order matters: validation needs the parsed dictionary and rewrites it by moving
             // short keys to long ones, ResultText is built from the rewritten dictionary, and
@@ -601,11 +602,11 @@ namespace Zalmerio.CommandLine
 
                 // Values start at column 10: key '--OUT' (5 characters) gets 5 spaces, further
                 // values go on their own lines indented 10, and keys of 10 or more characters get
-                // no padding. A key with no values is printed alone.
+                // one space. A key with no values is printed alone.
                 if (item.Value.Count > 0)
                 {
                     //// align values
-                    for (int i = item.Key.Length; i < 10; i++)
+                    for (int i = Math.Min(item.Key.Length, 9); i < 10; i++)
                     {
                         result += " ";
                     }

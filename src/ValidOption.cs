@@ -159,7 +159,7 @@ namespace Zalmerio.CommandLine
                 }
                 else
                 {
-                    return "-" + this.ShortName;
+                    return this.ShortName;
                 }
             }
         }
@@ -551,9 +551,9 @@ namespace Zalmerio.CommandLine
             foreach (string word in words)
             {
                 // Wraps before a word that would push the line past maxColumns. With column 20 and
-                // maxColumns 30, a line at 26 characters and the word 'world' (5) gives 31, so the
-                // line is flushed and 'world' goes on a new line padded to column 20.
-                if (currentLine.Length + word.Length > maxColumns)
+                // maxColumns 30, a line at 25 characters, the space and the word 'world' (5) give
+                // 31, so the line is flushed and 'world' goes on a new line padded to column 20.
+                if (currentLine.Length + 1 + word.Length > maxColumns)
                 {
                     result.Append(currentLine.ToString());
                     result.Append(Environment.NewLine);

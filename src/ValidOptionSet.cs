@@ -97,14 +97,16 @@ namespace Zalmerio.CommandLine
                 longValue = longName.ToUpperInvariant();
             }
 
-            if ((this.SearchByShortName(shortValue) != null) || (this.SearchByLongName(longValue) != null))
+            // Null names stay null; an empty long name with a null short name creates the main
+            // option.
+            var result = new ValidOption(longValue, shortValue, mandatoryOption, optionType, valueHelpText, helpText);
+
+            // The search compares the prefixed names that the stored options hold.
+            if ((this.SearchByShortName(result.ShortName) != null) || (this.SearchByLongName(result.LongName) != null))
             {
                 throw new ParseArgumentsException("Already defined option.");
             }
 
-            // Null names stay null; an empty long name with a null short name creates the main
-            // option.
-            var result = new ValidOption(longValue, shortValue, mandatoryOption, optionType, valueHelpText, helpText);
             this.listValidOption.Add(result);
 
             return result;
